@@ -138,7 +138,7 @@ public class GameLogic : MonoBehaviour
             checkDownloadPatch = false;
         }
         LoadingUI.LoadUI(m_PersistentDataPath, checkDownloadPatch);
-        LoadingUI.RefreshProgress(LoadingUI.ProgressType.ENTER_GAME, 0, 0, 0, 0, 0);
+        LoadingUI.RefreshProgress(LoadingUI.ProgressType.Checker, 0, 0, 0, 0, 0);
 
         // 创建dll对象
         System.Reflection.Assembly ass;
@@ -149,21 +149,21 @@ public class GameLogic : MonoBehaviour
             {
                 if (cachedCollection.TryGetValue(AssemblyManager.UtilityDllPath, resAssetVersion, out fileTimestamp))
                 {
-                    ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Local_PersistentDataPath);
+                    ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Cached);
                 }
                 else
                 {
-                    ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Local_StreamingAssetPath);
+                    ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Resources);
                 }
             }
             else
             {
-                ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Local_StreamingAssetPath);
+                ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Resources);
             }
         }
         else
         {
-            ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Direct);
+            ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Dll);
         }
 
         System.Type type = ass.GetType("Utility.LoadingPlugin");
