@@ -28,3 +28,21 @@ static class Host
         return folder;
     }
 }
+
+static class Peek
+{
+    /// <summary>A field the project keeps to itself, read as the engine's inspector would.</summary>
+    public static T Field<T>(object owner, string name)
+    {
+        System.Type type = owner as System.Type ?? owner.GetType();
+        for (; type != null; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (field != null)
+            {
+                return (T)field.GetValue(owner is System.Type ? null : owner);
+            }
+        }
+        throw new System.ArgumentException(name);
+    }
+}

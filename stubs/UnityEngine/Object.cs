@@ -524,8 +524,8 @@ namespace UnityEngine
                         UI.Text text = comp as UI.Text;
                         if (text != null)
                         {
-                            string shown = text.isActiveAndEnabled ? text.text : null;
-                            if (shown != null && shown != text.m_Shown)
+                            string shown = text.isActiveAndEnabled ? text.text : "";
+                            if (shown.Length > 0 && shown != text.m_Shown)
                             {
                                 Console.WriteLine("[screen] " + PathOf(obj.transform) + ": " + shown);
                             }
@@ -723,7 +723,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                     {
                         object value = f.GetValue(source);
                         if (CopyValue(ref value, map))
