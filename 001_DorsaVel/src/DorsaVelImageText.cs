@@ -873,7 +873,7 @@ namespace DorsaVel
                         // The image child is named after the span, so an image inside an event can
                         // be found with Get by the event name.
                         DorsaVelImage image = DorsaVelManager.CreateImage(this, it.m_Name);
-                        image.SpriteName = si.m_Str;
+                        image.SpriteNameAutoScale = si.m_Str;
                         if (image != null)
                         {
                             image.Pivot = new Vector2(0, 1);

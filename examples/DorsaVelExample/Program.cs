@@ -1,6 +1,6 @@
 // The short example of DorsaVel: it plays the game that uses the library. It sets the game's
 // operator, builds the root, creates widgets, clicks one through the event system, plays a named
-// tween and prints what came back.
+// tween, lays out a rich text with an image and an event, and prints what came back.
 using System;
 using System.Collections.Generic;
 using DorsaVel;
@@ -46,5 +46,16 @@ public static class Program
         star.Tweener("PopIn", null);
         EnginePlayer.Run(60);
         Console.WriteLine("tween: position " + star.LocalPosition + ", scale " + star.LocalScale);
+
+        DorsaVelImageText rich = UnityEngine.Object.Instantiate(DorsaVelManager.Operator.LoadGuiMoudle("DorsaVelImageText")).GetComponent<DorsaVelImageText>();
+        rich.SetParent(root.CachedTran);
+        rich.Width = 240;
+        rich.Init(18, "Tap <event=shop>the <sp>coin</sp> shop</event> to buy");
+        foreach (DorsaVelGraphic piece in rich.Get("shop"))
+        {
+            DorsaVelText text = piece as DorsaVelText;
+            Console.WriteLine("event piece: " + (text != null ? "text \"" + text.Text + "\"" : "image " + ((DorsaVelImage)piece).SpriteName) + " at " + piece.LocalPosition + ", size " + piece.SizeDelta);
+        }
+        EnginePlayer.Run(1);
     }
 }

@@ -726,6 +726,10 @@ namespace UnityEngine
                     if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                     {
                         object value = f.GetValue(source);
+                        if (value == null && f.FieldType == typeof(string))
+                        {
+                            value = "";
+                        }
                         if (CopyValue(ref value, map))
                         {
                             f.SetValue(target, value);
