@@ -124,7 +124,7 @@ namespace DorsaVel
     /// </summary>
     public class DorsaVelOnUpdate : DorsaVelEvent
     {
-        private float m_NextTime;
+        protected float m_NextTime;
 
         public override void Set(Action<DorsaVelRect, object, DorsaVelEventData> call, DorsaVelRect widget, object arg, float param)
         {
@@ -145,19 +145,11 @@ namespace DorsaVel
     /// <summary>
     /// Calls once, param seconds after it was set, then disables itself.
     /// </summary>
-    public class DorsaVelOnTime : DorsaVelEvent
+    public class DorsaVelOnTime : DorsaVelOnUpdate
     {
-        private float m_Time;
-
-        public override void Set(Action<DorsaVelRect, object, DorsaVelEventData> call, DorsaVelRect widget, object arg, float param)
-        {
-            base.Set(call, widget, arg, param);
-            m_Time = Time.time + param;
-        }
-
         public override void Update()
         {
-            if (Time.time >= m_Time)
+            if (Time.time >= m_NextTime)
             {
                 Enabled = false;
                 Call(null);

@@ -277,7 +277,7 @@ namespace UnityEngine.UI
         public int characterLimit { get; set; }
         public int caretWidth { get; set; } = 1;
         public bool customCaretColor { get; set; }
-        public Color caretColor { get; set; } = Color.black;
+        public Color caretColor { get; set; } = new Color(0, 0, 0, 1);
         public float caretBlinkRate { get; set; } = 0.85f;
         public bool shouldHideMobileInput { get; set; }
         public Color selectionColor { get; set; } = Color.white;

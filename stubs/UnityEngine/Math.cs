@@ -110,11 +110,6 @@ namespace UnityEngine
             return Axis(e.y, 1) * Axis(e.x, 0) * Axis(e.z, 2);
         }
 
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return Euler(new Vector3(x, y, z));
-        }
-
         public Vector3 eulerAngles
         {
             get
@@ -170,9 +165,7 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1, 1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color red { get { return new Color(1, 0, 0, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
         public static Color LerpUnclamped(Color a, Color b, float t)
         {

@@ -32,10 +32,6 @@ namespace UnityEngine
     {
     }
 
-    public class Texture2D : Texture
-    {
-    }
-
     public class Sprite : Object
     {
     }
@@ -164,7 +160,7 @@ namespace UnityEngine
             string dir = Path.GetDirectoryName(file);
             if (blank && Directory.Exists(dir) && Directory.GetFiles(dir, Path.GetFileName(file) + ".*").Length > 0)
             {
-                Object asset = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
+                Object asset = (Object)Activator.CreateInstance(type, true);
                 asset.name = path;
                 return asset;
             }

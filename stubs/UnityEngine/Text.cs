@@ -76,7 +76,6 @@ namespace UnityEngine
 
         public IList<UIVertex> verts { get { return m_Verts; } }
         public int characterCount { get { return m_Chars.Count; } }
-        public int lineCount { get { return m_Lines.Count; } }
 
         public UILineInfo[] GetLinesArray() { return m_Lines.ToArray(); }
         public UICharInfo[] GetCharactersArray() { return m_Chars.ToArray(); }
@@ -154,7 +153,6 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
-        public int[] triangles { get; set; } = new int[0];
     }
 
     /// <summary>Keeps the mesh that its graphic built last.</summary>
@@ -169,39 +167,20 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    public class VertexHelper : IDisposable
+    public class VertexHelper
     {
         readonly List<UIVertex> m_Verts = new List<UIVertex>();
-        readonly List<int> m_Indices = new List<int>();
 
         public int currentVertCount { get { return m_Verts.Count; } }
 
-        public void Clear()
-        {
-            m_Verts.Clear();
-            m_Indices.Clear();
-        }
-
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
         public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
-        public void AddVert(UIVertex v) { m_Verts.Add(v); }
-
-        public void AddTriangle(int idx0, int idx1, int idx2)
-        {
-            m_Indices.Add(idx0);
-            m_Indices.Add(idx1);
-            m_Indices.Add(idx2);
-        }
-
         public void AddUIVertexQuad(UIVertex[] verts)
         {
-            int start = m_Verts.Count;
             for (int i = 0; i < 4; i++)
             {
                 m_Verts.Add(verts[i]);
             }
-            AddTriangle(start, start + 1, start + 2);
-            AddTriangle(start + 2, start + 3, start);
         }
 
         public void FillMesh(Mesh mesh)
@@ -212,11 +191,6 @@ namespace UnityEngine.UI
                 positions[i] = m_Verts[i].position;
             }
             mesh.vertices = positions;
-            mesh.triangles = m_Indices.ToArray();
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 
     public abstract class Graphic : UIBehaviour
     {
-        static readonly Texture s_WhiteTexture = new Texture2D { name = "white" };
+        static readonly Texture s_WhiteTexture = new Texture { name = "white" };
         [SerializeField]
         Color m_Color = Color.white;
         [SerializeField]
@@ -354,7 +354,6 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -369,10 +368,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (interactable)
-            {
-                m_OnClick.Invoke();
-            }
+            m_OnClick.Invoke();
         }
     }
 
