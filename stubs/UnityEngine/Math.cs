@@ -96,8 +96,6 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-
         static Quaternion Axis(float degrees, int axis)
         {
             float half = degrees * Mathf.Deg2Rad / 2;
@@ -209,7 +207,6 @@ namespace UnityEngine
         public const float Deg2Rad = (float)(Math.PI / 180);
 
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
         public static float Abs(float f) { return Math.Abs(f); }

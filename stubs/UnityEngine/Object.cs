@@ -476,7 +476,6 @@ namespace UnityEngine
             {
                 Time.deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
                 Time.time += Time.deltaTime;
-                Time.frameCount++;
                 List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
                 foreach (GameObject obj in InHierarchyOrder())
                 {
@@ -545,7 +544,6 @@ namespace UnityEngine
             s_Pending.Clear();
             PlayerPrefs.DeleteAll();
             Time.time = 0;
-            Time.frameCount = 0;
             Application.Reset();
         }
 

@@ -70,7 +70,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = 1f / 60;
-        public static int frameCount { get; internal set; }
     }
 
     public static class Screen

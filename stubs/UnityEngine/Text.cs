@@ -47,9 +47,7 @@ namespace UnityEngine
 
     public struct UILineInfo
     {
-        public int startCharIdx;
         public int height;
-        public float topY;
     }
 
     public struct TextGenerationSettings
@@ -128,7 +126,7 @@ namespace UnityEngine
             {
                 float y = top - l * lineHeight;
                 float x = left + alignX * (extents.x - Width(lines[l], size));
-                m_Lines.Add(new UILineInfo { startCharIdx = m_Chars.Count, height = lineHeight, topY = y });
+                m_Lines.Add(new UILineInfo { height = lineHeight });
                 string chars = l < lines.Length - 1 ? lines[l] + "\n" : lines[l];
                 foreach (char c in chars)
                 {
