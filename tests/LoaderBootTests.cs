@@ -232,14 +232,15 @@ public class LoaderBootTests
     {
         Host.Start(width, height);
         LoadingUI prefab = Resources.Load<GameObject>("Loading/Loading").GetComponent<LoadingUI>();
-        typeof(LoadingUI).GetField("m_Adaption", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(prefab, adaption);
+        System.Reflection.FieldInfo field = typeof(LoadingUI).GetField("m_Adaption", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        field.SetValue(prefab, adaption);
         try
         {
             LoadingUI.Show();
         }
         finally
         {
-            typeof(LoadingUI).GetField("m_Adaption", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(prefab, LoadingUI.AdaptionType.Default);
+            field.SetValue(prefab, LoadingUI.AdaptionType.Default);
         }
         Vector2 size = Peek.Field<Canvas>(Loading, "m_Canvas").GetComponent<RectTransform>().sizeDelta;
 

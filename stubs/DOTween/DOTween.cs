@@ -44,7 +44,6 @@ namespace DG.Tweening
         internal float delayLeft;
         internal bool playing = true;
         internal bool backwards;
-        internal bool nested;
         internal Ease ease = Ease.OutQuad;
         internal TweenCallback onComplete;
 
@@ -141,7 +140,6 @@ namespace DG.Tweening
         public Sequence Insert(float atPosition, Tween t)
         {
             DOTween.Remove(t);
-            t.nested = true;
             m_Items.Add(new KeyValuePair<float, Tween>(atPosition + t.delay, t));
             duration = Math.Max(duration, atPosition + t.delay + t.duration);
             return this;
