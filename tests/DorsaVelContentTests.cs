@@ -111,9 +111,22 @@ public class DorsaVelContentTests
         Assert.Equal(new[] { "walk_1", "walk_2", "walk_1", "walk_2" }, shown.Where((s, i) => i == 0 || shown[i - 1] != s));
         Assert.Equal("walk_1", shown[7]);
         Assert.Equal("walk_2", shown[8]);
-        frames.Set(new[] { "coin", "star", "walk_2" }, 0.1f);
-        EnginePlayer.Run(30);
-        Assert.Contains(image.SpriteName, new[] { "coin", "star", "walk_2" });
+        frames.Set(new[] { "coin", "star", "walk_1", "walk_2" }, 0.1f);
+        foreach (string name in new[] { "star", "walk_1" })
+        {
+            for (int i = 0; i < 30 && image.SpriteName != name; i++)
+            {
+                EnginePlayer.Run(1);
+            }
+        }
+        frames.Set(new[] { "coin", "star" }, 0.1f);
+        shown.Clear();
+        for (int i = 0; i < 24; i++)
+        {
+            EnginePlayer.Run(1);
+            shown.Add(image.SpriteName);
+        }
+        Assert.Equal(new[] { "walk_1", "coin", "star", "coin" }, shown.Where((s, i) => i == 0 || shown[i - 1] != s));
     }
 
     static IDictionary Cached { get { return Peek.Field<IDictionary>(typeof(ActorPool), "m_Cached"); } }
@@ -295,5 +308,10 @@ public class DorsaVelContentTests
         Assert.Equal(verts[9].x, verts[21].x);
         Assert.Equal(verts[16].x, verts[24].x);
         Assert.Equal(verts[16].x + 10, verts[25].x);
+        Assert.Equal(verts[20].y + verts[16].y - verts[0].y, verts[24].y);
+
+        text.Pivot = new Vector2(0, 1);
+        verts = Mesh(text);
+        Assert.Equal(0, verts[20].x);
     }
 }

@@ -71,7 +71,9 @@ public class DorsaVelTests
         Assert.Equal(new Vector2(1460, 740), image.SizeDelta);
         image.Parent = text;
         Assert.Same(text.CachedTran, image.CachedTran.parent);
+        Assert.Same(text, image.Parent);
         image.SetParent(root.CachedTran);
+        Assert.Same(root, image.Parent);
         Assert.Equal(2, root.CachedTran.childCount);
 
         image.Destroy();
@@ -195,18 +197,21 @@ public class DorsaVelTests
     {
         DorsaVelCanvas root = Root();
         DorsaVelImage image = DorsaVelManager.CreateImage(root, "Mover");
-        image.Tweener("PopIn", null);
+        int finished = 0;
+        image.Tweener("PopIn", () => finished++);
         EnginePlayer.Run(60);
         Assert.Equal(new Vector2(200, 100), image.LocalPosition);
         Assert.Equal(new Vector3(1.5f, 1.5f, 1), image.LocalScale);
+        Assert.Equal(1, finished);
 
-        image.Tweener("PopIn", null);
+        image.Tweener("PopIn", () => finished++);
         image.DOSizeDelta(new Vector2(10, 10), 1f).SetEase(Ease.Linear);
         EnginePlayer.Run(6);
         Assert.Equal(2, image.DOKill());
         Vector2 size = image.SizeDelta;
         EnginePlayer.Run(60);
         Assert.Equal(size, image.SizeDelta);
+        Assert.Equal(1, finished);
 
         image.DOAnchorPos(Vector2.zero, 0.5f);
         EnginePlayer.Run(6);

@@ -42,7 +42,7 @@ namespace DorsaVel
                 if (m_Sprites == null || m_Sprites.Length == 0) return;
 
                 // Wraps back to the first frame after the last, so the sequence loops.
-                if (m_SpriteIndex == m_Sprites.Length)m_SpriteIndex = 0;
+                if (m_SpriteIndex >= m_Sprites.Length)m_SpriteIndex = 0;
 
                 var item = m_Sprites[m_SpriteIndex];
                 // A frame with an empty name is skipped without setting a delay, so the next frame
@@ -59,7 +59,7 @@ namespace DorsaVel
 
         /// <summary>
         /// Replaces every frame with an equal spaceTime; the current index is kept, and the wrap
-        /// check only resets it when it equals the new length exactly.
+        /// check resets it once it reaches or passes the new length.
         /// </summary>
         public void Set(string[] sprites, float spaceTime)
         {

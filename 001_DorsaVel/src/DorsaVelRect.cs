@@ -286,12 +286,12 @@ namespace DorsaVel
 		/// </summary>
 		public DorsaVelRect Parent
 		{
-			// Caches the parent wrapper on first read; after a reparent through the setter the
-			// cached value is not refreshed. A parent without a DorsaVelRect yields null, and a
-			// root transform throws on the parent access.
+			// Caches the parent wrapper, and reads it again once the transform's parent has
+			// changed. A parent without a DorsaVelRect yields null, and a root transform throws on
+			// the parent access.
 			get
 			{
-				if (m_Parent == null)
+				if (m_Parent == null || m_Parent.CachedTran != CachedTran.parent)
 				{
 					m_Parent = CachedTran.parent.GetComponent<DorsaVelRect>();
 				}
@@ -915,9 +915,9 @@ namespace DorsaVel
 		//----
 		public void Tweener(string tweenerName, Action finishCall)
 		{
-			// Looks up a named tween and starts it on this transform; finishCall is not used here.
+			// Looks up a named tween and starts it on this transform; finishCall runs once it completes.
 			var jd = DorsaVelManager.GetTweener(tweenerName);
-			TweenerOperator.Start(CachedTran, jd);
+			TweenerOperator.Start(CachedTran, jd, finishCall);
 		}
 
 		public DG.Tweening.Tweener DOLocalRotate(Vector3 endValue, float duration, DG.Tweening.RotateMode mode = DG.Tweening.RotateMode.Fast)

@@ -1,3 +1,4 @@
+using System;
 using DG.Tweening;
 using LitJson;
 using Plugin;
@@ -8,10 +9,11 @@ namespace DorsaVel
     /// <summary>
     /// Plays a named tween: an array of steps {"type", "to": [x, y(, z)], "time", "delay"}, run
     /// one after another in one sequence targeted at the transform, so DOKill on it stops them.
+    /// finishCall, when given, runs once the sequence completes.
     /// </summary>
     public static class TweenerOperator
     {
-        public static void Start(RectTransform target, JsonData tween)
+        public static void Start(RectTransform target, JsonData tween, Action finishCall)
         {
             Sequence sequence = DOTween.Sequence();
             for (int i = 0; i < tween.Count; i++)
@@ -46,6 +48,10 @@ namespace DorsaVel
                 sequence.Append(tweener);
             }
             sequence.SetTarget(target);
+            if (finishCall != null)
+            {
+                sequence.OnComplete(() => finishCall());
+            }
         }
     }
 }

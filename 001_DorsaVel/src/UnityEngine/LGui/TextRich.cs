@@ -103,7 +103,8 @@ namespace UnityEngine.LGui
             Vector2 extents = text.rectTransform.rect.size;
             var settings = text.GetGenerationSettings(extents);
             // A separate generator builds a single underscore; its vertices supply the underline's
-            // y position, uv and colour template.
+            // y position on the first line, uv and colour template. Each later line moves that y
+            // by its own offset from the first line.
             TextGenerator generator = new TextGenerator();
             float crossLineWidth = generator.GetPreferredWidth("_", settings);
             float lineWidthAll = text.preferredWidth;
@@ -114,11 +115,23 @@ namespace UnityEngine.LGui
             IList<UIVertex> vts = generator.verts;
 
             int index = 0;
+            float firstLineY = 0;
+            float lineOffsetY = 0;
             for (int j = 0; j < lines.Length; j++)
             {
                 string line = lines[j];
                 float minx = 0;
                 float maxx = 0;
+                // The line's first quad (a glyph, or the newline of an empty line) gives its y.
+                if (index * 4 + 3 < count)
+                {
+                    vertexList.PopulateUIVertex(ref m_TempVerts[3], index * 4 + 3);
+                    if (j == 0)
+                    {
+                        firstLineY = m_TempVerts[3].position.y;
+                    }
+                    lineOffsetY = m_TempVerts[3].position.y - firstLineY;
+                }
                 for (int i = 0; i < line.Length; i++)
                 {
                     int idx0 = (index * 4) + 3;
@@ -129,9 +142,8 @@ namespace UnityEngine.LGui
                     int idx3 = (index * 4) + 2;
                     vertexList.PopulateUIVertex(ref m_TempVerts[2], idx3);
                     vertexList.PopulateUIVertex(ref m_TempVerts[3], idx0);
-                    // A glyph whose corner sits at x = 0 is treated as unset and is replaced by
-                    // the next glyph's corner.
-                    if (minx == 0)
+                    // The line's first glyph gives its left end.
+                    if (i == 0)
                     {
                         minx = m_TempVerts[3].position.x;
                     }
@@ -144,7 +156,7 @@ namespace UnityEngine.LGui
                     int index2 = vi & 3;
                     m_TempVerts[index2] = vts[index2];
                     m_TempVerts[index2].color = Color.red;
-                    m_TempVerts[index2].position.y = vts[index2].position.y;
+                    m_TempVerts[index2].position.y = vts[index2].position.y + lineOffsetY;
                     // The uv is nudged inward so sampling stays inside the underscore glyph.
                     m_TempVerts[index2].uv0 = vts[index2].uv0 - new Vector2(0.01f, 0.01f);
                     if (vi == 0)
