@@ -119,8 +119,14 @@ public class DorsaVelTests
         Assert.Equal(Vector3.one, image.LocalScale);
         Pointer(image, ExecuteEvents.pointerClickHandler);
         Pointer(image, ExecuteEvents.dragHandler, new Vector2(3, 4));
+        DorsaVelCanvas panel = Object.Instantiate(DorsaVelManager.Operator.LoadGuiMoudle("DorsaVelCanvas")).GetComponent<DorsaVelCanvas>();
+        panel.SetParent(root.CachedTran);
+        DorsaVelImage inner = DorsaVelManager.CreateImage(panel, "Inner");
+        inner.LocalPosition = new Vector2(300, 200);
+        inner.AddOnClick((w, arg, data) => calls.Add(arg + ""), "panel");
+        Pointer(inner, ExecuteEvents.pointerClickHandler);
 
-        Assert.Equal(new[] { "press:True", "press:False", "button:1", "click", "drag:(3, 4)" }, calls);
+        Assert.Equal(new[] { "press:True", "press:False", "button:1", "click", "drag:(3, 4)", "panel" }, calls);
     }
 
     [Fact]

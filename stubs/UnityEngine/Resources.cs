@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (not Unity's code): Resources over the output's merged Resources/
 // folder, the prefab description reader, and the assets the project loads.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -27,9 +28,11 @@ namespace UnityEngine
         public string text { get { return Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF'); } }
     }
 
-    /// <summary>Art is a blank placeholder: only its name is kept.</summary>
+    /// <summary>Art is a blank placeholder: only its name, and a texture's size, are kept.</summary>
     public class Texture : Object
     {
+        public int width { get; internal set; }
+        public int height { get; internal set; }
     }
 
     public class Sprite : Object
@@ -162,6 +165,14 @@ namespace UnityEngine
             {
                 Object asset = (Object)Activator.CreateInstance(type, true);
                 asset.name = path;
+                Texture texture = asset as Texture;
+                if (texture != null && File.Exists(file + ".png"))
+                {
+                    // A PNG's header holds its width and height, big-endian, at bytes 16 and 20.
+                    byte[] png = File.ReadAllBytes(file + ".png");
+                    texture.width = BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(16));
+                    texture.height = BinaryPrimitives.ReadInt32BigEndian(png.AsSpan(20));
+                }
                 return asset;
             }
             return null;

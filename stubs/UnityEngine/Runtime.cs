@@ -201,6 +201,25 @@ namespace UnityEngine
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
+
+        /// <summary>The canvas nearest the hierarchy's root; a nested canvas takes its render mode
+        /// and camera.</summary>
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (Transform t = transform.parent; t != null; t = t.parent)
+                {
+                    Canvas c = t.GetComponent<Canvas>();
+                    if (c != null)
+                    {
+                        root = c;
+                    }
+                }
+                return root;
+            }
+        }
         public int sortingLayerID { get; set; }
         public int cachedSortingLayerValue { get { return sortingLayerID; } }
         public AdditionalCanvasShaderChannels additionalShaderChannels { get; set; }

@@ -58,7 +58,7 @@ namespace UnityEngine.UI
         {
             get
             {
-                Canvas c = canvas;
+                Canvas c = canvas != null ? canvas.rootCanvas : null;
                 return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera;
             }
         }
@@ -255,8 +255,13 @@ namespace UnityEngine.UI
         public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
         public override Texture mainTexture { get { return m_Texture; } }
 
+        /// <summary>Sizes the rect to the texture's size times uvRect's size.</summary>
         public void SetNativeSize()
         {
+            if (m_Texture != null)
+            {
+                rectTransform.sizeDelta = new Vector2(m_Texture.width * uvRect.width, m_Texture.height * uvRect.height);
+            }
         }
     }
 
