@@ -58,7 +58,8 @@ namespace UnityEngine.UI
         {
             get
             {
-                Canvas c = canvas != null ? canvas.rootCanvas : null;
+                Canvas c = canvas;
+                c = c != null ? c.rootCanvas : null;
                 return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera;
             }
         }
