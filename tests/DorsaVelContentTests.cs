@@ -80,6 +80,12 @@ public class DorsaVelContentTests
         Assert.Equal(30, texts[3].FontSize);
         Assert.Equal(new Color(1, 0, 0, 128 / 255f), texts[4].Color);
         Assert.Equal(Color.white, texts[3].Color);
+
+        rich = Rich(400, "<size=30>big > x</size> <b><u>bold</u></b>");
+        Assert.Equal("big > x@(0, 0) |  @(106, 0) | <b>bold</b>@(116, 0)", Layout(rich));
+        Assert.Equal(new Vector2(150, 36), rich.SizeDelta);
+        texts = rich.CachedObj.GetComponentsInChildren<DorsaVelText>();
+        Assert.Equal(new Vector2(36, 2.2f), texts[2].CachedObj.GetComponentsInChildren<DorsaVelImage>()[0].SizeDelta);
     }
 
     [Fact]

@@ -74,6 +74,10 @@ public class DorsaVelTests
         Assert.Same(text, image.Parent);
         image.SetParent(root.CachedTran);
         Assert.Same(root, image.Parent);
+        image.Parent = null;
+        Assert.Null(image.Parent);
+        image.Parent = root;
+        Assert.NotNull(text.AddHorizontalOrVerticalLayoutGroup());
         Assert.Equal(2, root.CachedTran.childCount);
 
         image.Destroy();

@@ -39,7 +39,7 @@ namespace DorsaVel
             ItemCached prefab = null;
             // A cached entry whose template was destroyed elsewhere is treated as missing and
             // reloaded.
-            if (!m_Cached.TryGetValue(name, out prefab) || prefab == null)
+            if (!m_Cached.TryGetValue(name, out prefab) || prefab.obj == null)
             {
                 // The prefab is only usable on this call if LoadAsset invokes the callback before
                 // returning; otherwise this call returns null and a later Pop finds it cached.

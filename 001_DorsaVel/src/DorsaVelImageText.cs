@@ -508,9 +508,10 @@ namespace DorsaVel
                 return;
             }
 
-            // Looks for a '>' first and then the nearest '<' at least two characters before it, so
-            // "<>" and "<x>" are too short to count. Text that is not a tag makes this recurse
-            // past that '>', so the recursion depth grows with the number of stray brackets.
+            // Looks for a '>' first and then the nearest '<' at least two characters before it and
+            // not before startIndex, so "<>" and "<x>" are too short to count and an earlier tag's
+            // '<' is never taken again. Text that is not a tag makes this recurse past that '>', so
+            // the recursion depth grows with the number of stray brackets.
             int R_index = text.IndexOf('>', startIndex);
 
             if (R_index < 0)
@@ -527,7 +528,7 @@ namespace DorsaVel
                 int repeat = R_index - 2;
                 int L_index = text.LastIndexOf('<', repeat);
 
-                if (L_index < 0)
+                if (L_index < startIndex)
                 {
                     findLR(R_index + 1, text, out start, out end, out startStr, out endStr, out startOrEnd, out infoType);
                 }
@@ -553,9 +554,9 @@ namespace DorsaVel
         }
 
         /// <summary>
-        /// Splits one run into pieces that fit within m_Width, starting from initWidth already used
-        /// on the line. A width of -1 marks that the first character does not fit on the line at
-        /// all, so the caller has to wrap before it.
+        /// Splits one run, measured at the open size tag's size, into pieces that fit within
+        /// m_Width, starting from initWidth already used on the line. A width of -1 marks that the
+        /// first character does not fit on the line at all, so the caller has to wrap before it.
         /// </summary>
         List<StringWidth> SplitWidth(string text, float initWidth = 0)
         {
@@ -563,11 +564,12 @@ namespace DorsaVel
 
             float tmp_width = initWidth;
             CharacterInfo info;
-            DorsaVelManager.DefaultFont.RequestCharactersInTexture(text, m_FontSize, FontStyle.Normal);
+            int fontSize = tagsSize();
+            DorsaVelManager.DefaultFont.RequestCharactersInTexture(text, fontSize, FontStyle.Normal);
             int startIndex = 0;
             for (int i = 0; i < text.Length; ++i)
             {
-                DorsaVelManager.DefaultFont.GetCharacterInfo(text[i], out info, m_FontSize);
+                DorsaVelManager.DefaultFont.GetCharacterInfo(text[i], out info, fontSize);
                 // A character wider than m_Width on its own still goes on the next piece, so no
                 // loop can stall.
                 if (tmp_width + info.advance > m_Width)
@@ -666,6 +668,25 @@ namespace DorsaVel
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The size of the outermost open size tag, which is the one AddTags leaves on the string,
+        /// or the base size.
+        /// </summary>
+        int tagsSize()
+        {
+            int count = m_tagsInfo.Count;
+            for (int idx = 0; idx < count; ++idx)
+            {
+                TagsInfo t = m_tagsInfo[idx];
+                if (t.m_IsStart && !t.m_IsMath && t.m_InfoType.m_IsSize)
+                {
+                    return t.m_InfoType.m_Size;
+                }
+            }
+
+            return m_FontSize;
         }
 
         /// <summary>
@@ -898,7 +919,7 @@ namespace DorsaVel
                         DorsaVelText text = DorsaVelManager.CreateText(this, it.m_Name);
                         text.SupportRichText = true;
                         text.Font = DorsaVelManager.DefaultFont;
-                        text.FontSize = m_FontSize;
+                        text.FontSize = it.m_IsSize ? it.m_Size : m_FontSize;
                         text.Text = si.m_Str;
                         if (!it.m_IsColor)
                             text.Color = m_Color;
@@ -916,8 +937,7 @@ namespace DorsaVel
                         }
                         childs.Add(text);
                         // The height of the first generated line sets both the row height and the
-                        // event hit height. It is measured before the size tag is applied, so rows
-                        // with resized text use the base font size.
+                        // event hit height, measured at the size tag's size when there is one.
                         var generationSettings = text.GetGenerationSettings(text.SizeDelta);
                         text.CachedTextGenerator.Populate(si.m_Str, generationSettings);
                         var cachedText = text.CachedTextGenerator;
@@ -941,7 +961,7 @@ namespace DorsaVel
                         if (it.m_IsUnderline || it.m_IsDeleteline)
                         {
                             text.SetSizeFitter(true, true);
-                            int strLen = text.Text.Length;
+                            int strLen = cachedText.characterCount;
                             if (cachedText.characterCount > 0 && strLen > 0)
                             {
                                 UICharInfo[] infos = cachedText.GetCharactersArray();

@@ -287,13 +287,12 @@ namespace DorsaVel
 		public DorsaVelRect Parent
 		{
 			// Caches the parent wrapper, and reads it again once the transform's parent has
-			// changed. A parent without a DorsaVelRect yields null, and a root transform throws on
-			// the parent access.
+			// changed. A parent without a DorsaVelRect, or no parent, yields null.
 			get
 			{
 				if (m_Parent == null || m_Parent.CachedTran != CachedTran.parent)
 				{
-					m_Parent = CachedTran.parent.GetComponent<DorsaVelRect>();
+					m_Parent = CachedTran.parent != null ? CachedTran.parent.GetComponent<DorsaVelRect>() : null;
 				}
 				return m_Parent;
 			}
@@ -853,7 +852,8 @@ namespace DorsaVel
 			var obj = CachedObj.GetComponent<HorizontalOrVerticalLayoutGroup>();
 			if (obj == null)
 			{
-				obj = CachedObj.AddComponent<HorizontalOrVerticalLayoutGroup>();
+				// The group type is abstract, so a horizontal one is added in its place.
+				obj = CachedObj.AddComponent<HorizontalLayoutGroup>();
 			}
 			return obj;
 		}
