@@ -217,10 +217,18 @@ public class LoaderBootTests
         Assert.Equal(LoadingAlertUI.AlertWaiting.PressType.None, servers.pressType);
         Assert.True(servers.IsDone);
 
-        Alert.ShowAlert("no_such_text", "error_app_sure");
+        LoadingAlertUI.AlertWaiting missing = Alert.ShowAlert("no_such_text", "error_app_sure");
         Assert.Equal("no_such_text", Text("m_AlertContent"));
         Assert.False(Peek.Field<Button>(Alert, "m_CancelBtn").gameObject.activeSelf);
         Assert.Contains("Error: GetText error!! no_such_text", Host.Logs);
+
+        LoadingAlertUI copy = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Loading/LoadingPrefab")).GetComponent<LoadingAlertUI>();
+        Alert.CopyToNewAlertUI(copy);
+        EnginePlayer.Run(1);
+        Assert.True(Peek.Field<GameObject>(copy, "m_AlertRoot").activeSelf);
+        Assert.Equal("no_such_text", Peek.Field<Text>(copy, "m_AlertContent").text);
+        ExecuteEvents.Execute(Peek.Field<Button>(copy, "m_SureBtn").gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        Assert.Equal(LoadingAlertUI.AlertWaiting.PressType.Sure, missing.pressType);
     }
 
     [Theory]

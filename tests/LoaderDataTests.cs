@@ -52,6 +52,11 @@ public class LoaderDataTests
             Assert.Equal(new[] { "Dll/Scripts", "Dll/Utility", "Loading/LoadingPrefab" }, paths.resFileTimesnapMap.Keys.OrderBy(k => k));
             Assert.Equal(3u, paths.resFileTimesnapMap["Dll/Utility"].versionValue);
         }
+        ResVersionControler merged = new ResVersionControler();
+        merged.addNode("Icon/star", 7, 5);
+        Assert.True(merged.loadFromFile(file, false));
+        Assert.True(merged.loadFromFile(file, false));
+        Assert.Equal(new[] { "Dll/Scripts", "Dll/Utility", "Icon/star", "Loading/LoadingPrefab" }, merged.makeCollection().resFileTimesnapMap.Keys.OrderBy(k => k));
         Assert.Equal(compressed ? 0x535446u : 0x435446u, System.BitConverter.ToUInt32(File.ReadAllBytes(file), 0));
     }
 

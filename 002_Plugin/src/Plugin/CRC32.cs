@@ -17,7 +17,7 @@ namespace Plugin
         public static uint crc32(string sInputString)
         {
             _GenCRC32Table();
-            byte[] buffer = Encoding.ASCII.GetBytes(sInputString);
+            byte[] buffer = Encoding.UTF8.GetBytes(sInputString);
             return crc32(buffer);
         }
         // 根据输入的Byte数组计算CRC校验码
@@ -35,7 +35,7 @@ namespace Plugin
         // 根据文件内容计算CRC校验码
         public static uint fileCrc32(string fileName)
         {
-            FileStream oFileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+            FileStream oFileStream = File.Exists(fileName) ? new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read) : null;
             if (null == oFileStream)
             {
                 Debug.LogError("打开文件[" + fileName + "]失败");

@@ -403,6 +403,8 @@ namespace Plugin
         /// </summary>
         public void CopyToNewAlertUI(LoadingAlertUI newAlert)
         {
+            // Initialised first, so that its Start later neither hides the alert nor resets the texts.
+            newAlert.Init();
             if (m_AlertRoot.activeSelf)
             {
                 newAlert.m_AlertRoot.SetActive(true);

@@ -154,13 +154,13 @@ namespace Plugin
 
             if (compass) zipData = ZipUtils.ZipBytes(unzipData, COMPARE_PASSWORD, 6);
             else zipData = unzipData;
-            header.zipSize = (uint)zipData.Length;
 
             if (zipData == null)
             {
                 Debug.LogError("filelist生成失败，内部错误请联系技术解决！");
                 return false;
             }
+            header.zipSize = (uint)zipData.Length;
 
             FileStream fileStream = new FileStream(outputFile, FileMode.Create, FileAccess.ReadWrite);
             if (fileStream == null)
@@ -241,7 +241,7 @@ namespace Plugin
             if (header.ident == ResSnapFileHeader.IDENT)
                 unzipData = ZipUtils.UnzipBytes(zipData, COMPARE_PASSWORD);
             else unzipData = zipData;
-            if (unzipData.Length != header.unzipSize)
+            if (unzipData == null || unzipData.Length != header.unzipSize)
             {
                 Debug.LogError("filelist文件顺坏 - 解压后大小与源文件不一致");
                 bReader.Close();
@@ -275,14 +275,28 @@ namespace Plugin
                 }
                 readNodes.Add(newNode);
             }
-            foreach (FileTimeSnapNode newNode in readNodes)
-            {
-                ulong key = __makeKey(newNode.fileIndex, newNode.directoryIndex);
-                fileTimeSnapList.Add(key, newNode);
-            }
+            // The file's strings go after those already loaded, a string already there is
+            // shared, and each node is pointed at its strings' places; a node already there is
+            // replaced.
+            int oldCount = stringList.Count;
+            List<int> stringIndex = new List<int>();
             for (int i = 0; i < header.numStrings; i++)
             {
-                stringList.Add(binReader.ReadString());
+                string str = binReader.ReadString();
+                int index = stringList.IndexOf(str, 0, oldCount);
+                if (index < 0)
+                {
+                    index = stringList.Count;
+                    stringList.Add(str);
+                }
+                stringIndex.Add(index);
+            }
+            foreach (FileTimeSnapNode newNode in readNodes)
+            {
+                newNode.directoryIndex = stringIndex[newNode.directoryIndex];
+                newNode.fileIndex = stringIndex[newNode.fileIndex];
+                ulong key = __makeKey(newNode.fileIndex, newNode.directoryIndex);
+                fileTimeSnapList[key] = newNode;
             }
 
             return true;
@@ -353,8 +367,9 @@ namespace Plugin
             string directoryName = Path.GetDirectoryName(filePath);
             string fileName = Path.GetFileName(filePath);
 
-            int dirStrIndex = __getIndexFromStringList(directoryName);
-            int fileStrIndex = __getIndexFromStringList(fileName);
+            // A name not in the list gives -1, and no node has a key made with it.
+            int dirStrIndex = stringList.IndexOf(directoryName);
+            int fileStrIndex = stringList.IndexOf(fileName);
             ulong key = __makeKey(fileStrIndex, dirStrIndex);
 
             if (fileTimeSnapList.ContainsKey(key))
@@ -371,8 +386,9 @@ namespace Plugin
             string directoryName = Path.GetDirectoryName(filePath);
             string fileName = Path.GetFileName(filePath);
 
-            int dirStrIndex = __getIndexFromStringList(directoryName);
-            int fileStrIndex = __getIndexFromStringList(fileName);
+            // A name not in the list gives -1, and no node has a key made with it.
+            int dirStrIndex = stringList.IndexOf(directoryName);
+            int fileStrIndex = stringList.IndexOf(fileName);
             ulong key = __makeKey(fileStrIndex, dirStrIndex);
 
             FileTimeSnapNode newNode;
