@@ -178,9 +178,9 @@ public class LoaderBootTests
         Assert.True(Loading != null && Loading != first);
     }
 
-    static void Click(string button)
+    static void Click(string button, LoadingAlertUI alert = null)
     {
-        ExecuteEvents.Execute(Peek.Field<Button>(Alert, button).gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        ExecuteEvents.Execute(Peek.Field<Button>(alert ?? Alert, button).gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
     }
 
     [Fact]
@@ -227,7 +227,7 @@ public class LoaderBootTests
         EnginePlayer.Run(1);
         Assert.True(Peek.Field<GameObject>(copy, "m_AlertRoot").activeSelf);
         Assert.Equal("no_such_text", Peek.Field<Text>(copy, "m_AlertContent").text);
-        ExecuteEvents.Execute(Peek.Field<Button>(copy, "m_SureBtn").gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        Click("m_SureBtn", copy);
         Assert.Equal(LoadingAlertUI.AlertWaiting.PressType.Sure, missing.pressType);
     }
 

@@ -955,14 +955,11 @@ namespace DorsaVel
                         if (it.m_IsColor)
                             text.Color = it.m_color;
 
-                        if (it.m_IsSize)
-                            text.FontSize = it.m_Size;
-
                         if (it.m_IsUnderline || it.m_IsDeleteline)
                         {
                             text.SetSizeFitter(true, true);
                             int strLen = cachedText.characterCount;
-                            if (cachedText.characterCount > 0 && strLen > 0)
+                            if (strLen > 0)
                             {
                                 UICharInfo[] infos = cachedText.GetCharactersArray();
                                 float addHeight = 0;
