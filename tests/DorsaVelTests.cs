@@ -59,12 +59,12 @@ public class DorsaVelTests
         Assert.Equal("", image.SpriteName);
 
         image.SetAnchor(DorsaVelManager.AnchorType.TopRight);
-        image.SetPiovt(DorsaVelManager.AnchorType.BottomLeft);
+        image.SetPivot(DorsaVelManager.AnchorType.BottomLeft);
         image.LocalPosition = new Vector2(-10, -20);
         Assert.Equal(new Vector3(710, 340, 0), image.CachedTran.localPosition);
         Assert.Equal(new Rect(0, 0, 64, 64), image.Rect);
         image.SetAnchor(DorsaVelManager.AnchorType.Bottom);
-        image.SetPiovt(DorsaVelManager.AnchorType.Center);
+        image.SetPivot(DorsaVelManager.AnchorType.Center);
         Assert.Equal(new Vector3(-10, -380, 0), image.CachedTran.localPosition);
 
         image.SetFullSize(20);

@@ -283,14 +283,14 @@ namespace DorsaVel
         }
 
         /// <summary>
-        /// m_IsMath marks a start tag that has been closed, so a closed tag stops applying to the
+        /// m_IsMatch marks a start tag that has been closed, so a closed tag stops applying to the
         /// text after it.
         /// </summary>
         private class TagsInfo
         {
             public string m_StartTags;
             public string m_EndTags;
-            public bool m_IsMath;
+            public bool m_IsMatch;
             public int m_StartIndex;
             public int m_EndIndex;
             public bool m_IsStart;
@@ -300,7 +300,7 @@ namespace DorsaVel
             {
                 m_StartTags = start;
                 m_EndTags = end;
-                m_IsMath = false;
+                m_IsMatch = false;
                 m_StartIndex = sIndex;
                 m_EndIndex = eIndex;
                 m_IsStart = isStart;
@@ -473,7 +473,7 @@ namespace DorsaVel
                         byte.TryParse(c16.Substring(4, 2), System.Globalization.NumberStyles.HexNumber, null, out cb10);
                         byte.TryParse(c16.Substring(6, 2), System.Globalization.NumberStyles.HexNumber, null, out ca10);
                         infoType.m_IsColor = true;
-                        infoType.m_color = new Color((float)cr10 / 255f, (float)cg10 / 255f, (float)cb10 / 255f, (float)ca10 / 255f);
+                        infoType.m_color = new Color(cr10 / 255f, cg10 / 255f, cb10 / 255f, ca10 / 255f);
                         return true;
                     }
                     else if (tags2 == "<event=")
@@ -525,8 +525,7 @@ namespace DorsaVel
             }
             else
             {
-                int repeat = R_index - 2;
-                int L_index = text.LastIndexOf('<', repeat);
+                int L_index = text.LastIndexOf('<', R_index - 2);
 
                 if (L_index < startIndex)
                 {
@@ -560,7 +559,7 @@ namespace DorsaVel
         /// </summary>
         List<StringWidth> SplitWidth(string text, float initWidth = 0)
         {
-            List<StringWidth> ret_count = new List<StringWidth>();
+            List<StringWidth> ret_widths = new List<StringWidth>();
 
             float tmp_width = initWidth;
             CharacterInfo info;
@@ -584,7 +583,7 @@ namespace DorsaVel
                     {
                         _width.m_Width = -1;
                     }
-                    ret_count.Add(_width);
+                    ret_widths.Add(_width);
                     startIndex = i;
                     initWidth = 0;
                     tmp_width = 0;
@@ -598,17 +597,17 @@ namespace DorsaVel
                 StringWidth last = new StringWidth();
                 last.m_Str = text;
                 last.m_Width = tmp_width - initWidth;
-                ret_count.Add(last);
+                ret_widths.Add(last);
             }
             else if (startIndex < text.Length)
             {
                 StringWidth last = new StringWidth();
                 last.m_Str = text.Substring(startIndex, text.Length - startIndex);
                 last.m_Width = tmp_width - initWidth;
-                ret_count.Add(last);
+                ret_widths.Add(last);
             }
 
-            return ret_count;
+            return ret_widths;
         }
 
         /// <summary>
@@ -640,7 +639,7 @@ namespace DorsaVel
             for (int idx = count - 1; idx >= 0; --idx)
             {
                 TagsInfo t = m_tagsInfo[idx];
-                if (t.m_IsStart && !t.m_IsMath)
+                if (t.m_IsStart && !t.m_IsMatch)
                 {
                     if (t.m_InfoType.m_IsImage)
                     {
@@ -658,7 +657,7 @@ namespace DorsaVel
             for (int idx = count - 1; idx >= 0; --idx)
             {
                 TagsInfo t = m_tagsInfo[idx];
-                if (t.m_IsStart && !t.m_IsMath)
+                if (t.m_IsStart && !t.m_IsMatch)
                 {
                     if (t.m_InfoType.m_IsEvent)
                     {
@@ -680,7 +679,7 @@ namespace DorsaVel
             for (int idx = 0; idx < count; ++idx)
             {
                 TagsInfo t = m_tagsInfo[idx];
-                if (t.m_IsStart && !t.m_IsMath && t.m_InfoType.m_IsSize)
+                if (t.m_IsStart && !t.m_IsMatch && t.m_InfoType.m_IsSize)
                 {
                     return t.m_InfoType.m_Size;
                 }
@@ -693,7 +692,7 @@ namespace DorsaVel
         /// Adds the text found between two tags to the current line, styled by every start tag
         /// still open. Inside &lt;sp&gt;, each line of the text is taken as a sprite name.
         /// </summary>
-        void addTextWithSplite(string text)
+        void addTextWithSplit(string text)
         {
             string[] arr = text.Split('\n');
             int count = arr.Length;
@@ -774,7 +773,7 @@ namespace DorsaVel
                         for (int idx = tCount - 1; idx >= 0; --idx)
                         {
                             TagsInfo t = m_tagsInfo[idx];
-                            if (t.m_IsStart && !t.m_IsMath)
+                            if (t.m_IsStart && !t.m_IsMatch)
                             {
                                 stringInfo.AddTags(t);
                             }
@@ -788,7 +787,7 @@ namespace DorsaVel
         /// If the first tag found is a closing tag, the whole text is laid out as plain text and
         /// every tag is ignored.
         /// </summary>
-        void spliteString(string text)
+        void splitString(string text)
         {
             int textLen = text.Length;
             m_tagsInfo.Clear();
@@ -825,7 +824,7 @@ namespace DorsaVel
                     var lastEnd = m_tagsInfo[m_tagsInfo.Count - 1].m_EndIndex;
                     if (text.Length - 1 > lastEnd)
                     {
-                        addTextWithSplite(text.Substring(lastEnd + 1, text.Length - lastEnd - 1));
+                        addTextWithSplit(text.Substring(lastEnd + 1, text.Length - lastEnd - 1));
                     }
                     break;
                 }
@@ -835,8 +834,7 @@ namespace DorsaVel
                     var lastEnd = m_tagsInfo[m_tagsInfo.Count - 1].m_EndIndex;
                     if (start - lastEnd > 1)
                     {
-                        string a = text.Substring(lastEnd + 1, start - lastEnd - 1);
-                        addTextWithSplite(a);
+                        addTextWithSplit(text.Substring(lastEnd + 1, start - lastEnd - 1));
                     }
                 }
                 m_tagsInfo.Add(new TagsInfo(startStr, endStr, start, end, startOrEnd, infoType));
@@ -849,11 +847,11 @@ namespace DorsaVel
                     for (int idx = tCount - 1; idx >= 0; --idx)
                     {
                         TagsInfo t = m_tagsInfo[idx];
-                        if (t.m_IsStart && !t.m_IsMath)
+                        if (t.m_IsStart && !t.m_IsMatch)
                         {
                             if (t.m_EndTags == endStr)
                             {
-                                t.m_IsMath = true;
+                                t.m_IsMatch = true;
                                 break;
                             }
                         }
@@ -941,8 +939,8 @@ namespace DorsaVel
                         var generationSettings = text.GetGenerationSettings(text.SizeDelta);
                         text.CachedTextGenerator.Populate(si.m_Str, generationSettings);
                         var cachedText = text.CachedTextGenerator;
-                        var uiLineInof = cachedText.GetLinesArray()[0];
-                        int height = uiLineInof.height;
+                        var uiLineInfo = cachedText.GetLinesArray()[0];
+                        int height = uiLineInfo.height;
 
                         // Each piece advances by its preferred width plus one unit of spacing.
                         curX += text.PreferredWidth + 1;
@@ -995,7 +993,7 @@ namespace DorsaVel
         {
             CachedTran.sizeDelta = new Vector2(Width, Height);
             DestroyChilds();
-            spliteString(text);
+            splitString(text);
             createDetail();
             if (m_RealHeight < this.Height)
                 CachedTran.sizeDelta = new Vector2(SizeDelta.x, m_RealHeight);

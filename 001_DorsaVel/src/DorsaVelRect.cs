@@ -416,7 +416,7 @@ namespace DorsaVel
 		/// <summary>
 		/// 设置中心点
 		/// </summary>
-		public void SetPiovt(DorsaVelManager.AnchorType anchorType)
+		public void SetPivot(DorsaVelManager.AnchorType anchorType)
 		{
 			switch (anchorType)
 			{
@@ -955,7 +955,7 @@ namespace DorsaVel
 			return CachedTran.DOScaleZ(endValue, duration);
 		}
 
-		//----46
+		//----
 
 		public DG.Tweening.Tweener DOAnchorMax(Vector2 endValue, float duration, bool snapping = false)
 		{

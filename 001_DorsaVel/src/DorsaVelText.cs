@@ -112,7 +112,7 @@ namespace DorsaVel
         /// 水平溢出
         public HorizontalWrapMode HorizontalOverflow { get { return m_Widget.horizontalOverflow; } set { m_Widget.horizontalOverflow = value; } }
         /// 布局优先级
-        public virtual int lLayoutPriority { get { return m_Widget.layoutPriority; } }
+        public virtual int LayoutPriority { get { return m_Widget.layoutPriority; } }
         /// 行间距
         public float LineSpacing { get { return m_Widget.lineSpacing; } set { m_Widget.lineSpacing = value; } }
         /// 主贴图

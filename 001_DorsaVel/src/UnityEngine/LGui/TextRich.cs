@@ -22,17 +22,17 @@ namespace UnityEngine.LGui
         /// <summary>
         /// Adds the underline quad.
         /// </summary>
-        /// <param name="_VToFill">_ v to fill.</param>
-        /// <param name="_VTUT">_ vtut.</param>
+        /// <param name="toFill">The mesh to add the quads to.</param>
+        /// <param name="underlineVerts">The underscore glyph's vertices.</param>
         /// <param name="startX">Start x.</param>
         /// <param name="endX">End x.</param>
         /// <param name="color">Color.</param>
-        private void AddUnderlineQuad(VertexHelper _VToFill, IList<UIVertex> _VTUT, float startX, float endX, Color color, int lineIdx)
+        private void AddUnderlineQuad(VertexHelper toFill, IList<UIVertex> underlineVerts, float startX, float endX, Color color, int lineIdx)
         {
             // The underline is split into segments about one underscore glyph wide. A width of 100
             // with a glyph width of 30 gives 3 segments of 33.3 each.
             float endPosTextDistance = endX - startX;
-            float maxx = _VTUT[1].position.x - _VTUT[0].position.x;
+            float maxx = underlineVerts[1].position.x - underlineVerts[0].position.x;
             int num = (int)(endPosTextDistance / maxx);
             if (num == 0)
             {
@@ -45,7 +45,7 @@ namespace UnityEngine.LGui
                 for (int vi = 0; vi < 4; ++vi)
                 {
                     int index = vi & 3;
-                    m_TempVerts[index] = _VTUT[index + lineIdx * 8];
+                    m_TempVerts[index] = underlineVerts[index + lineIdx * 8];
                     m_TempVerts[index].color = color;
                     if (index == 0 || index == 3)
                     {
@@ -66,7 +66,7 @@ namespace UnityEngine.LGui
                         bool isPaddingOnly = dis1 == 5;
                         if (!isPaddingOnly)
                         {
-                            _VToFill.AddUIVertexQuad(m_TempVerts);
+                            toFill.AddUIVertexQuad(m_TempVerts);
                         }
                     }
                 }
@@ -110,8 +110,7 @@ namespace UnityEngine.LGui
             float lineWidthAll = text.preferredWidth;
 
             int maxWidth = Mathf.RoundToInt(lineWidthAll / crossLineWidth);
-            string labelInput = "_";
-            generator.Populate(labelInput, settings);
+            generator.Populate("_", settings);
             IList<UIVertex> vts = generator.verts;
 
             int index = 0;
