@@ -38,7 +38,7 @@ public class GameLogic : MonoBehaviour
 
     void ShowDark()
     {
-        m_Dark = Instantiate(Resources.Load<GameObject>("Loading/DarkCover")) as GameObject;
+        m_Dark = Instantiate(Resources.Load<GameObject>("Loading/DarkCover"));
     }
 
     void Awake()
@@ -141,7 +141,7 @@ public class GameLogic : MonoBehaviour
         LoadingUI.RefreshProgress(LoadingUI.ProgressType.Checker, 0, 0, 0, 0, 0);
 
         // 创建dll对象
-        System.Reflection.Assembly ass;
+        System.Reflection.Assembly assembly;
         ResFileTimesnap fileTimestamp;
         if (m_IsUseDll)
         {
@@ -149,27 +149,27 @@ public class GameLogic : MonoBehaviour
             {
                 if (cachedCollection.TryGetValue(AssemblyManager.UtilityDllPath, resAssetVersion, out fileTimestamp))
                 {
-                    ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Cached);
+                    assembly = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Cached);
                 }
                 else
                 {
-                    ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Resources);
+                    assembly = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Resources);
                 }
             }
             else
             {
-                ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Resources);
+                assembly = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Resources);
             }
         }
         else
         {
-            ass = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Dll);
+            assembly = AssemblyManager.Get(m_PersistentDataPath, "Utility", AssemblyManager.UtilityDllPath, AssemblyManager.AssemblyType.Dll);
         }
 
-        System.Type type = ass.GetType("Utility.LoadingPlugin");
+        System.Type type = assembly.GetType("Utility.LoadingPlugin");
         if (type != null)
         {
-            IGamePlugin loading = (IGamePlugin)System.Activator.CreateInstance(type) as IGamePlugin;
+            IGamePlugin loading = (IGamePlugin)System.Activator.CreateInstance(type);
             loading.Start(gameObject, ref m_JsonData, cachedCollection, null);
         }
         else

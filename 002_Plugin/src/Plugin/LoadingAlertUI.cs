@@ -167,7 +167,7 @@ namespace Plugin
 
         /// <summary>
         /// Serves one source per frame in priority order: check values, then download snapshots,
-        /// then loading values; isInVerify marks that one has already run.
+        /// then loading values; isInVerify stays true until one has run.
         /// </summary>
         private void OnUpdateProgress(float nowTime)
         {
@@ -187,10 +187,10 @@ namespace Plugin
                     // so the next stage can start.
                     if (IsWaitingUpdate())
                     {
-                        var curPrgoress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.15f), 0.1f);
-                        SetProgressData(curPrgoress);
+                        var curProgress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.15f), 0.1f);
+                        SetProgressData(curProgress);
 
-                        if (curPrgoress >= maxQue)
+                        if (curProgress >= maxQue)
                             checkList.Clear();
                     }
                     else
@@ -203,8 +203,8 @@ namespace Plugin
                         {
                             // Without competition it creeps by 0.05 to 0.10 per frame. For
                             // example, 0.30 moves to 0.35 after one frame.
-                            var curPrgoress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.1f), 0.05f);
-                            SetProgressData(curPrgoress);
+                            var curProgress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.1f), 0.05f);
+                            SetProgressData(curProgress);
                         }
                     }
                     isInVerify = false;
@@ -235,9 +235,9 @@ namespace Plugin
 
                 if (IsWaitingUpdate())
                 {
-                    var curPrgoress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.15f), 0.1f);
-                    SetProgressData(curPrgoress);
-                    if (curPrgoress >= maxQue)
+                    var curProgress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.15f), 0.1f);
+                    SetProgressData(curProgress);
+                    if (curProgress >= maxQue)
                         loadingList.Clear();
                 }
                 else
@@ -251,8 +251,8 @@ namespace Plugin
                     }
                     else
                     {
-                        var curPrgoress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.15f), 0.1f);
-                        SetProgressData(curPrgoress);
+                        var curProgress = currNum + Mathf.Max(Mathf.Min(Time.time - nowTime, 0.15f), 0.1f);
+                        SetProgressData(curProgress);
                     }
                 }
                 isInVerify = false;

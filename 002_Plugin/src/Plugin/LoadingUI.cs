@@ -74,8 +74,8 @@ namespace Plugin
             RectTransform rectTrans = m_Canvas.gameObject.GetComponent<RectTransform>();
 
             float orthographicSize = scaleHeight / 2;
-            float aspectScale = (float)scaleWidth / (float)scaleHeight;
-            float aspect = (float)width / (float)height;
+            float aspectScale = scaleWidth / scaleHeight;
+            float aspect = (float)width / height;
             float ratio = aspectScale / aspect;
             if (aspect < aspectScale)
             {

@@ -127,10 +127,10 @@ namespace Plugin
         private List<string> stringList = new List<string>();
         private static readonly string COMPARE_PASSWORD = "CHANGE_ME_ZIP_PASSWORD";
         // 保存到文件中
-        public bool saveToFile(string outputFile, bool compass = true)
+        public bool saveToFile(string outputFile, bool compress = true)
         {
             ResSnapFileHeader header = new ResSnapFileHeader();
-            header.ident = compass ? ResSnapFileHeader.IDENT : ResSnapFileHeader.IDENT_NOT;
+            header.ident = compress ? ResSnapFileHeader.IDENT : ResSnapFileHeader.IDENT_NOT;
             header.numFiles = (uint)(fileTimeSnapList.Count);
             header.numStrings = (uint)(stringList.Count);
 
@@ -152,7 +152,7 @@ namespace Plugin
             byte[] zipData = null;
             header.unzipSize = (uint)(unzipData.Length);
 
-            if (compass) zipData = ZipUtils.ZipBytes(unzipData, COMPARE_PASSWORD, 6);
+            if (compress) zipData = ZipUtils.ZipBytes(unzipData, COMPARE_PASSWORD, 6);
             else zipData = unzipData;
 
             if (zipData == null)
@@ -210,14 +210,14 @@ namespace Plugin
             return loadFromBytes(filedata);
         }
 
-        public bool loadFromBytes(byte[] Bytes)
+        public bool loadFromBytes(byte[] bytes)
         {
-            if (Bytes == null) return false;
+            if (bytes == null) return false;
 
             byte[] unzipData = null;
             ResSnapFileHeader header = new ResSnapFileHeader();
 
-            BinaryReader bReader = new BinaryReader(new MemoryStream(Bytes));
+            BinaryReader bReader = new BinaryReader(new MemoryStream(bytes));
             header.ident = bReader.ReadUInt32();
             if (header.ident != ResSnapFileHeader.IDENT && header.ident != ResSnapFileHeader.IDENT_NOT)
             {
@@ -311,7 +311,7 @@ namespace Plugin
 
         public ResVersionControlCollection makeCollection()
         {
-            ResVersionControlCollection temp = new ResVersionControlCollection(fileTimeSnapList.Count);
+            ResVersionControlCollection collection = new ResVersionControlCollection(fileTimeSnapList.Count);
          
             foreach (var node in fileTimeSnapList)
             {
@@ -321,10 +321,10 @@ namespace Plugin
                 newNode.versionValue = node.Value.versionValue;
                 newNode.fileSize = node.Value.fileSize;
 
-                temp.resFileTimesnapMap.Add(newNode.path, newNode);
+                collection.resFileTimesnapMap.Add(newNode.path, newNode);
             }
 
-            return temp;
+            return collection;
         }
 
         // 文件个数 --- 调试用
